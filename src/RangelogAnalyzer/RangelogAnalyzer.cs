@@ -118,7 +118,7 @@ namespace RangelogAnalyzer
             this.txtOut.Clear();
             this.txtOut.Font = new Font(this.txtOut.Font.FontFamily, 20, FontStyle.Bold);
             this.txtOut.TextAlign = HorizontalAlignment.Center;
-            this.txtOut.AppendText("NO" + Environment.NewLine + "RANGELOG" + Environment.NewLine + "FOUND" + Environment.NewLine);
+            this.txtOut.AppendText(error + Environment.NewLine);
         }
 
 		private void OutFooter()
@@ -400,6 +400,8 @@ namespace RangelogAnalyzer
             try
             {
                 this.OutHeader();
+                this.firstOMSCStart = true;
+                this.delayInfosPerDevice.Clear();
 
                 sr = new StreamReader(new FileStream(AlroVo.Support.RangelogFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
                 while (!sr.EndOfStream)
