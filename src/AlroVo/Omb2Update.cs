@@ -36,6 +36,7 @@ namespace AlroVo
             byte[] headerBuffer = new byte[16];
             if ( fs.Read(headerBuffer, 0, 16) != 16 )
             {
+                fs.Close();
                 string message = "Could not read th first 16 header bytes of firmware-file: " + path;
                 ZalmetroLog.WriteLine(message);
                 throw new System.IO.InvalidDataException(message);
@@ -67,7 +68,10 @@ namespace AlroVo
             // read 2 bytes at the start of data
             fs.Seek(seekTo, SeekOrigin.Begin);
             if (fs.Read(buffer, 0, 2) != 2)
+            {
+                fs.Close();
                 return false;
+            }
             fs.Close();
 
             return (buffer[0] == 0x22 && buffer[1] == 0x10);
@@ -113,7 +117,9 @@ namespace AlroVo
             // now filling all the remaining telegrams into the LinkedList object
             for (int i = 0; i < sectorlength; i++)
             {
-                // read data into byte buffers
+                // read data into byte buffers, cleared first so that a sector past the end of the
+                // file holds no bytes of the one before
+                Array.Clear(block, 3, 128);
                 fs.Read(block, 3, 128);
 
                 // set telegram-instruction-code

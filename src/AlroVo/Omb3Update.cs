@@ -38,6 +38,7 @@ namespace AlroVo
             byte[] headerBuffer = new byte[16];
             if (fs.Read(headerBuffer, 0, 6) != 6)
             {
+                fs.Close();
                 string message = "Could not read the 6 info bytes at address 1190 of firmware-file: " + path;
                 ZalmetroLog.WriteLine(message);
                 throw new System.IO.InvalidDataException(message);
@@ -92,7 +93,9 @@ namespace AlroVo
             // now filling all the remaining telegrams into the LinkedList object
             for (int i = 0; i < sectorlength; i++)
             {
-                // read data into byte buffers
+                // read data into byte buffers, cleared first so that a sector past the end of the
+                // file holds no bytes of the one before
+                Array.Clear(block, 3, 128);
                 fs.Read(block, 3, 128);
 
                 // set telegram-instruction-code

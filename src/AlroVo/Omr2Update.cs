@@ -34,7 +34,9 @@ namespace AlroVo
             int readBytes = 128;
             while (true)
             {
-                // read up to 128 bytes into the block behind the three header bytes
+                // read up to 128 bytes into the block behind the three header bytes; cleared first,
+                // so a shorter last block holds no bytes of the one before
+                Array.Clear(block, 3, readBytes);
                 int count = fs.Read(block, 3, readBytes);
                 // An empty file yields no data telegrams, only the opening and closing telegrams.
                 if (count == 0)

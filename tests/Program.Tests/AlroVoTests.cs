@@ -55,6 +55,10 @@ namespace Program.Tests
             List<byte[]> withoutReboot = Omb2Update.getWriteFlashTelegrams(file, false).ToList();
             Assert.Equal(4, withoutReboot.Count);
             Assert.Equal(131, withoutReboot[3].Length);
+
+            // a header naming more sectors than the file holds gives an empty sector, no copy of the last one
+            string shortFile = Firmware(3 * 128, d => { d[8] = 1; d[9] = 0; d[10] = 3; d[11] = 0; });
+            Assert.Equal(new byte[128], Omb2Update.getWriteFlashTelegrams(shortFile, false).Last().Skip(3));
         }
 
         [Fact]
@@ -79,6 +83,9 @@ namespace Program.Tests
             AssertDataTelegram(telegrams[1], 0x80, 0x0140, file, 10 * 128);
             AssertDataTelegram(telegrams[2], 0x80, 0x0141, file, 11 * 128);
             Assert.Equal(new byte[] { 0 }, telegrams[3]);
+
+            string shortFile = Firmware(12 * 128, d => { d[1190] = 10; d[1191] = 0; d[1192] = 3; d[1193] = 0; });
+            Assert.Equal(new byte[128], Omb3Update.getWriteFlashTelegrams(shortFile, false).Last().Skip(3));
         }
 
         [Fact]
@@ -93,7 +100,7 @@ namespace Program.Tests
             AssertDataTelegram(withReboot[2], 0x80, 0xC1, file, 128);
             Assert.Equal(131, withReboot[3].Length);
             Assert.Equal(0xC2, withReboot[3][1]);
-            Assert.Equal(File.ReadAllBytes(file).Skip(256), withReboot[3].Skip(3).Take(44));
+            Assert.Equal(File.ReadAllBytes(file).Skip(256).Concat(new byte[84]), withReboot[3].Skip(3));
             Assert.Equal(new byte[] { 0 }, withReboot[4]);
 
             Assert.Equal(new byte[] { 0x81 }, Omr2Update.getWriteFlashTelegrams(file, false).Last());
@@ -109,6 +116,11 @@ namespace Program.Tests
             AssertDataTelegram(omb[0], 0x80, 0xC0, file, 0xC0 * 128);
             AssertDataTelegram(omb[0x1BF], 0x80, 0x27F, file, 0x27F * 128);
             Assert.Equal(new byte[] { 0 }, omb.Last());
+
+            // a second call on the same instance addresses the same sectors again
+            FileFormatROUTERVER twice = new FileFormatROUTERVER(file, DeviceType.OMB);
+            twice.getUpdateTelegrams(false, false);
+            AssertDataTelegram(twice.getUpdateTelegrams(false, false).First(), 0x80, 0xC0, file, 0xC0 * 128);
 
             List<byte[]> router = new FileFormatROUTERVER(file, DeviceType.ROUTER).getUpdateTelegrams(false, true).ToList();
             Assert.Equal(0x1C0, router.Count);

@@ -81,6 +81,7 @@ namespace AlroVo.LegacyFileFormats
             byte[] headerBuffer = new byte[16];
             if (_fs.Read(headerBuffer, 0, 16) != 16)
             {
+                _fs.Close();
                 string message = "Could not read the first 16 header bytes of firmware-file: " + absoluteFirmwareFilename;
                 ZalmetroLog.WriteLine(message);
                 throw new System.IO.InvalidDataException(message);
@@ -134,6 +135,9 @@ namespace AlroVo.LegacyFileFormats
                 byte telInstr = 0x80;
                 if (useOMTROuterInstr)
                     telInstr = 0x8d;
+
+                // every call addresses the sectors from the first target sector again
+                _targetsector = _startsector;
 
                 for (int i = 0; i < _sectorlength; i++)
                 {
