@@ -97,7 +97,7 @@ namespace AlroVo
             FileStream fs = GetHeaderData(absoluteFirmwareFilename, out startsector, out sectorlength, out targetsector);
 
             // the first telegram is the telegram that opens the WriteFlash for this driver-mac-address
-            byte[] startWriteFlashBytes = new byte[] { (byte)0x80, (byte)0x55, (byte)0xaa };
+            byte[] startWriteFlashBytes = new byte[] { 0x80, 0x55, 0xaa };
             // The opening telegram differs from OMB3's only in the second byte, 0x55 against 0x54.
             result.AddLast(startWriteFlashBytes);
 

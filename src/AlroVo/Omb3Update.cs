@@ -74,7 +74,7 @@ namespace AlroVo
             FileStream fs = GetHeaderData(absoluteFirmwareFilename, out startsector, out sectorlength, out targetsector);
 
             // the first telegram is the telegram that opens the WriteFlash for this driver-mac-address
-            byte[] startWriteFlashBytes = new byte[] { (byte)0x80, (byte)0x54, (byte)0xaa };
+            byte[] startWriteFlashBytes = new byte[] { 0x80, 0x54, 0xaa };
             result.AddLast(startWriteFlashBytes);
 
 

@@ -21,7 +21,7 @@ namespace AlroVo
             }
 
             // tell the terminal to prepare itself  for the updating
-            byte[] initUpdateBlock = new byte[3] { (byte)0x80, (byte)0xaa, (byte)0x56 };
+            byte[] initUpdateBlock = new byte[3] { 0x80, 0xaa, 0x56 };
             // The preparation telegram's byte order differs from the OMB opening telegrams.
             result.AddLast(initUpdateBlock);
 

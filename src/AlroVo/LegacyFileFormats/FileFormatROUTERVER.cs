@@ -128,7 +128,7 @@ namespace AlroVo.LegacyFileFormats
                 _fs = File.OpenRead(_absoluteFirmwareFilename);
 
                 // jump to start of data
-                long addr = (long)_startsector * 128L;
+                long addr = _startsector * 128L;
                 _fs.Seek(addr, SeekOrigin.Begin);
 
                 // create data telegrams from firmware file
