@@ -47,9 +47,8 @@ namespace AlroVo
         public static void DebugFromList(string text, List<byte[]> list)
         {
             ZalmetroLog.WriteLine(text);
-            List<byte[]> list2 = new List<byte[]>(list);
             for (int i = 0; i < list.Count; i++)
-                debug(i.ToString("X") + "|", list2[i]);
+                debug(i.ToString("X") + "|", list[i]);
         }
     }
 }

@@ -238,9 +238,7 @@ namespace RangelogAnalyzer
                             DateTime dt = new DateTime(year, month, day);
 
                             // DateTime.AddSeconds rounds to the nearest millisecond.
-                            DateTime standardTime = dt.AddSeconds(clock);
-
-                            timeStamp = standardTime;
+                            timeStamp = dt.AddSeconds(clock);
                         }
                     }
                 }
