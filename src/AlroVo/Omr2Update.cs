@@ -78,9 +78,9 @@ namespace AlroVo
             else
             {
                 // termination telegram without reboot instruction
-                byte[] _protTel = new byte[1];
-                _protTel[0] = 0x81;
-                result.AddLast(_protTel);
+                byte[] exitTel = new byte[1];
+                exitTel[0] = 0x81;
+                result.AddLast(exitTel);
             }
 
             return result;

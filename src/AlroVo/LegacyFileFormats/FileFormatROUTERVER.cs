@@ -116,9 +116,9 @@ namespace AlroVo.LegacyFileFormats
         /// <summary>
         /// Returns an empty list unless a constructor has completed. Layout is instruction byte,
         /// target sector low byte, then high byte, then 128 data bytes. The instruction is 0x80, or
-        /// 0x8d when useOMTROuterInstr is set.
+        /// 0x8d when useOMTRouterInstr is set.
         /// </summary>
-        public LinkedList<byte[]> getUpdateTelegrams(bool appendRebootBlock, bool useOMTROuterInstr)
+        public LinkedList<byte[]> getUpdateTelegrams(bool appendRebootBlock, bool useOMTRouterInstr)
         {
             LinkedList<byte[]> result = new LinkedList<byte[]>();
 
@@ -133,7 +133,7 @@ namespace AlroVo.LegacyFileFormats
 
                 // create data telegrams from firmware file
                 byte telInstr = 0x80;
-                if (useOMTROuterInstr)
+                if (useOMTRouterInstr)
                     telInstr = 0x8d;
 
                 // every call addresses the sectors from the first target sector again
