@@ -67,12 +67,10 @@ namespace AlroVo
 
             // read 2 bytes at the start of data
             fs.Seek(seekTo, SeekOrigin.Begin);
-            if (fs.Read(buffer, 0, 2) != 2)
-            {
-                fs.Close();
-                return false;
-            }
+            int count = fs.Read(buffer, 0, 2);
             fs.Close();
+            if (count != 2)
+                return false;
 
             return (buffer[0] == 0x22 && buffer[1] == 0x10);
         }
