@@ -105,7 +105,6 @@ namespace AlroVo.LegacyFileFormats
                 _startsector = 0x40;
                 _sectorlength = 0x240;
             }
-            _targetsector = _startsector;
 
 
             // we may give out the other functions now
